@@ -20,6 +20,8 @@ namespace Toolbox.Tests
             Assert.Equal("https://user:secret@example.com:8443/api/items?q=a+b#top", built.ToString());
             Assert.Equal("http://example.com/", BuildUri.FromHost("example.com").ToString());
             Assert.Equal("ftp://example.com:2121/", BuildUri.FromSchemeAndHost("ftp", "example.com").SetPort(2121).Please().AbsoluteUri);
+            Assert.Equal("http://[::1]:8080/", BuildUri.FromHost("::1").SetPort(8080).Please().AbsoluteUri);
+            Assert.Equal("xn--bcher-kva.de", BuildUri.FromHost("bücher.de").Please().IdnHost);
         }
 
         [Fact]
@@ -30,6 +32,7 @@ namespace Toolbox.Tests
                 .AddOrReplaceParam("size", "10")
                 .RemoveFragment();
             Assert.Equal("http://example.com/list?page=3&sort=name&size=10", built.Please().AbsoluteUri);
+            Assert.Equal("http://example.com/?x=1&x=2&y=3", "http://example.com/?x=1&x=2".AsUri().AddOrReplaceParam("y", "3").Please().AbsoluteUri);
 
             built.SetParams(new Dictionary<string, string> { { "id", "7" }, { "empty", null } }).SetFragment("end");
             Assert.Equal("http://example.com/list?id=7&empty=#end", built.Please().AbsoluteUri);

@@ -105,9 +105,11 @@ namespace Toolbox.UriTools
         /// <param name="host">Host name</param>
         public BuildUri SetHost(string host)
         {
-            // The host is data-escaped, so reserved characters such as ':' or '/' become percent
-            // codes; a null host throws here.
-            host = System.Uri.EscapeDataString(host);
+            // A host that is no valid name or address, such as one holding '/' or '?', is
+            // data-escaped so that the built Uri throws; IPv6 and international names stay as
+            // given. A null host throws here.
+            if (System.Uri.CheckHostName(host) == System.UriHostNameType.Unknown)
+                host = System.Uri.EscapeDataString(host);
             _uriBuilder.Host = host;
             return this;
         }
@@ -258,7 +260,8 @@ namespace Toolbox.UriTools
             // NameValueCollection would not do.
             var queryCollection = HttpUtility.ParseQueryString(string.Empty);
             foreach (var key in _params.AllKeys)
-                queryCollection.Add(key, _params[key]);
+                foreach (var value in _params.GetValues(key) ?? new string[] { null })
+                    queryCollection.Add(key, value);
             _uriBuilder.Query = queryCollection.ToString();
         }
     }
