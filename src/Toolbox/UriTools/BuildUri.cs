@@ -35,9 +35,7 @@ namespace Toolbox.UriTools
             // whose leading '?' ParseQueryString skips, so _params starts with the existing
             // parameters.
             _uriBuilder = new System.UriBuilder(uri);
-            var systemUri = new System.Uri(uri);
-            var query = systemUri.Query;
-            _params = HttpUtility.ParseQueryString(query);
+            _params = HttpUtility.ParseQueryString(new System.Uri(uri).Query);
         }
 
         /// <summary>

@@ -50,10 +50,9 @@ namespace Toolbox.UriTools {
         internal UriChecker(string uri) {
             try {
                 _uri = new Uri(uri);
-                var query = new Uri(uri).Query;
                 // Uri.Query keeps the leading '?'. ParseQueryString puts a bare token under a null
                 // key, so in "?a&b=1" the name "a" is not a key.
-                _params = HttpUtility.ParseQueryString(query);
+                _params = HttpUtility.ParseQueryString(_uri.Query);
                 _isSuccess = true;
             } catch (UriFormatException e) {
                 // Only UriFormatException is caught; any other exception from parsing escapes the

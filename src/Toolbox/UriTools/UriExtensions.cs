@@ -29,10 +29,9 @@ namespace Toolbox.UriTools
         public static bool IsCorrectUri(this string str, out string error)
         {
             var uriChecker = new UriChecker(str);
-            var isSuccess = uriChecker.IsSuccess;
             // Error is empty on success, otherwise the checker's own text.
             error = !uriChecker.IsSuccess ? uriChecker.ToString() : string.Empty;
-            return isSuccess;
+            return uriChecker.IsSuccess;
         }
 
         /// <summary>
