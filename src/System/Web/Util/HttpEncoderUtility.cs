@@ -23,10 +23,10 @@ namespace System.Web.Util {
 
 		public static char IntToHex(int n) {
 			if (n <= 9)
-				return (char)(n + (int)'0');
+				return (char)(n + '0');
 
 			// Expects 0 to 15; 10 to 15 map to lowercase, e.g. 11 gives 'b'.
-			return (char)(n - 10 + (int)'a');
+			return (char)(n - 10 + 'a');
 		}
 
 		public static bool IsUrlSafeChar(char ch) {
